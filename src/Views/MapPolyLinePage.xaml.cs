@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ZalvoLio.Views {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MapPolyLinePage : ContentPage {
+        /// <summary>
+        /// Created in code, not XAML; the page's only content, so nothing else shows.
+        /// </summary>
+        private global::Xamarin.Forms.Maps.Map MyMap;
+
+        private void InitializeComponent() {
+            this.MyMap = new global::Xamarin.Forms.Maps.Map();
+            SetValue(Prism.Mvvm.ViewModelLocator.AutowireViewModelProperty, true);
+            SetBinding(Page.TitleProperty, new Binding("Title"));
+            Content = MyMap;
+        }
+    }
+}
