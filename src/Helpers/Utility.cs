@@ -1,4 +1,3 @@
-using Prism.Common;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using Plugin.Permissions;

@@ -43,5 +43,10 @@ namespace ZalvoLio.Repository
       }
       return Editions;
     }
+
+    public Task<bool> PostItemsAsync()
+    {
+      return Task.FromResult(false);
+    }
   }
 }

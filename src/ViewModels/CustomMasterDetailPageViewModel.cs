@@ -6,6 +6,7 @@ using ZalvoLio.ArcGIS.Managers;
 using ZalvoLio.ArcGIS.Models;
 using ZalvoLio.ArcGIS.Views;
 using ZalvoLio.Helpers;
+using ZalvoLio.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,7 @@ namespace ZalvoLio.Views
 {
     public partial class DeliveryPage : ContentPage
     {
-        private ViewCell CreateDeliveryCell()
+        private ViewCell CreateSingleCopySinglePubCell()
         {
             var streetLabel = new Label
             {

@@ -1,4 +1,3 @@
-using ZalvoLio.Enums;
 using ZalvoLio.Models;
 using ZalvoLio.ViewModels;
 
@@ -12,17 +11,12 @@ namespace ZalvoLio.Views
     {
         int BadgeHeight;
         int BadgeWidth;
-        public DeliveryPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the template for one delivery stop in three rows: the address, the publications,
         /// and the action buttons. Each label and button binds to the stop item that the list
         /// assigns as the cell's BindingContext.
         /// </summary>
-        ViewCell CreateDeliveryCell()
+        ViewCell CreateSingleCopyMultiPubCell()
         {
             var cell = new ViewCell();
 

@@ -2,7 +2,6 @@ using Syncfusion.XForms.Buttons;
 using Prism.Navigation;
 using ZalvoLio.Behaviors;
 using ZalvoLio.Helpers;
-using ZalvoLio.Services;
 using ZalvoLio.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -12,5 +11,38 @@ namespace ZalvoLio.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeliveryPage : ContentPage
     {
+        private Label DeliveryCount;
+        private ListView MyPageName;
+
+        /// <summary>
+        /// Clears the selection so rows stay unhighlighted and the same row can be tapped again.
+        /// </summary>
+        private void MyPageName_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            ((ListView)sender).SelectedItem = null;
+        }
+
+        /// <summary>
+        /// Selects a count's text, so that typing replaces it.
+        /// </summary>
+        private void Entry_Focused(object sender, FocusEventArgs e)
+        {
+            var entry = (Entry)sender;
+            entry.CursorPosition = 0;
+            entry.SelectionLength = entry.Text?.Length ?? 0;
+        }
+
+        private sealed partial class k
+        {
+            /// <summary>
+            /// The elements a cell looks through for resources and names, nearest first.
+            /// </summary>
+            private readonly object[] parentValues;
+
+            internal k(params object[] parentValues)
+            {
+                this.parentValues = parentValues;
+            }
+        }
     }
 }

@@ -10,15 +10,15 @@ namespace ZalvoLio.Views {
             resources.Add("inverter", new ZalvoLio.Converters.TmcColorConverter());
             resources.Add("DeliveryDateToDate", new ZalvoLio.Converters.DeliveryDateToDateConverter());
 
-            var homeDeliveryTemplate = new global::Xamarin.Forms.DataTemplate(() => new ZalvoLio.Cells.HomeDeliveryViewCell());
+            var homeDeliveryTemplate = new global::Xamarin.Forms.DataTemplate(LoadDataTemplate);
             resources.Add("homeDeliveryTemplate", homeDeliveryTemplate);
-            var tmcDeliveryTemplate = new global::Xamarin.Forms.DataTemplate(() => new ZalvoLio.Cells.TmcDeliveryViewCell());
+            var tmcDeliveryTemplate = new global::Xamarin.Forms.DataTemplate(new k(this).LoadDataTemplate);
             resources.Add("tmcDeliveryTemplate", tmcDeliveryTemplate);
-            var singleCopySinglePubTemplate = new global::Xamarin.Forms.DataTemplate(() => new ZalvoLio.Cells.SingleCopySinglePubTemplate());
+            var singleCopySinglePubTemplate = new global::Xamarin.Forms.DataTemplate(CreateSingleCopySinglePubCell);
             resources.Add("singleCopySinglePubTemplate", singleCopySinglePubTemplate);
-            var singleCopyMultiPubTemplate = new global::Xamarin.Forms.DataTemplate(() => new ZalvoLio.Cells.SingleCopyMultiPubTemplate());
+            var singleCopyMultiPubTemplate = new global::Xamarin.Forms.DataTemplate(CreateSingleCopyMultiPubCell);
             resources.Add("singleCopyMultiPubTemplate", singleCopyMultiPubTemplate);
-            var singleCopyMultiPubTemplateDeliveryPage = new global::Xamarin.Forms.DataTemplate(() => new ZalvoLio.Cells.SingleCopyMultiPubTemplateDeliveryPage());
+            var singleCopyMultiPubTemplateDeliveryPage = new global::Xamarin.Forms.DataTemplate(CreateSingleCopyMultiPubCell);
             resources.Add("singleCopyMultiPubTemplateDeliveryPage", singleCopyMultiPubTemplateDeliveryPage);
 
             ZalvoLio.Helpers.DeliveryTemplateSelector deliveryTemplateSelectorVariableName = new ZalvoLio.Helpers.DeliveryTemplateSelector();
