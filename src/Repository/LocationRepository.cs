@@ -148,7 +148,8 @@ namespace ZalvoLio.Repository
                 SyncData.Login = _login;
                 SyncData.Locations = myLocations;
 
-               var responseData = await _dataService.postDataToServiceReturnJson("https://arcgis.routing.example/arcgisapi/route",
+               string routeOptimizer = Helpers.Settings.GetPreference("RouteOptimizerService");
+               var responseData = await _dataService.postDataToServiceReturnJson((routeOptimizer != "!!!xxx!!!" ? routeOptimizer : "https://arcgis.routing.example") + "/arcgisapi/route",
                     SyncData);
 
                if (responseData != null)

@@ -240,7 +240,8 @@ namespace ZalvoLio.ViewModels
             {
                 string username = "HomeDelivery";
                 string password = "<password>";
-                string syncEndPointUrl = "http://ep.endpoint.example/api/EndPoint/GetHomeDelivery/" + GroupId + "/" + username + "/" + password;
+                string endPointService = Settings.GetPreference("EndPointService");
+                string syncEndPointUrl = (endPointService != "!!!xxx!!!" ? endPointService : "http://ep.endpoint.example") + "/api/EndPoint/GetHomeDelivery/" + GroupId + "/" + username + "/" + password;
 
                 SyncEndPoint syncEndPoint = await _syncEndPointRepository.GetItemAsync(syncEndPointUrl);
                 if (syncEndPoint != null)

@@ -175,6 +175,10 @@ namespace ZalvoLio.ViewModels
 
                 if (a != null && a.Active != null)
                 {
+                    companyId = a.CorporateID;
+                    active = a.Active;
+                    routeId = a.RouteID;
+                    manager = a.RouteManager;
                     if (!String.IsNullOrEmpty(a.RouteManager))
                     {
                         if (a.RouteManager == "1")
