@@ -76,6 +76,8 @@ namespace ZalvoLio
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<CustomMasterDetailPage>();
+            containerRegistry.RegisterForNavigation<DirectionsPage>();
             containerRegistry.RegisterForNavigation<ActivatePage>();
             containerRegistry.RegisterForNavigation<LoginPage>();
             containerRegistry.RegisterForNavigation<SyncPage>();

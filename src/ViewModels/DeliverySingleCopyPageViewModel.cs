@@ -262,7 +262,7 @@ namespace ZalvoLio.ViewModels
             return Task.CompletedTask;
         }
 
-        private List<SingleCopyDelivery> GetSingleCopyDeliveries(string locationID, List<string> myPublicationIDs, int editionID, string editionInDate, Dictionary<string, string> myDistinctProductDictionary)
+        internal static List<SingleCopyDelivery> GetSingleCopyDeliveries(string locationID, List<string> myPublicationIDs, int editionID, string editionInDate, Dictionary<string, string> myDistinctProductDictionary)
         {
             List<SingleCopyDelivery> mySingleCopyDeliveries = new List<SingleCopyDelivery>();
 

@@ -179,7 +179,10 @@ namespace Phone
             switch (element)
             {
                 case Label label: Add(label.Text); break;
-                case Entry entry: Add("[" + EntryName(entry) + ": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text) + "]"); break;
+                case Entry entry:
+                    if (entry.StyleId == null && entry.Placeholder == null)
+                        entry.StyleId = "entry" + (controls.Count(c => c.row == row && c.element is Entry) + 1);
+                    Add("[" + EntryName(entry) + ": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text) + "]"); break;
                 case Button button: Add("[" + button.Text + "]"); break;
                 case ActivityIndicator indicator: if (indicator.IsRunning) Add("(working...)"); break;
                 case SfCheckBox check: Add((check.IsChecked ? "[x] " : "[ ] ") + check.Text); break;
@@ -235,7 +238,7 @@ namespace Phone
                     Render(viewCell.View, key, cellLines);
                 else if (cell is TextCell textCell)
                     cellLines.Add(textCell.Text);
-                lines.Add(key + ". " + string.Join(" | ", cellLines.Where(l => !string.IsNullOrWhiteSpace(l) && !l.StartsWith("  ")).Select(l => l.Trim())));
+                lines.Add((row == null ? "" : "  ") + key + ". " + string.Join(" | ", cellLines.Where(l => !string.IsNullOrWhiteSpace(l) && !l.StartsWith("  ")).Select(l => l.Trim())));
                 lines.AddRange(cellLines.Where(l => l.StartsWith("  ")));
             }
         }

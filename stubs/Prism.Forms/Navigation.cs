@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Prism.Ioc;
+using Prism.Mvvm;
 using Xamarin.Forms;
 
 namespace Prism.Navigation
@@ -87,7 +88,14 @@ namespace Prism.Navigation
                 .Select(p => (page: container.ResolvePage(p[0]), parameters: new NavigationParameters(p.Length > 1 ? p[1] : null)))
                 .ToList();
             foreach (var segment in segments)
+            {
+                // As Prism does, a page whose view model is not wired yet gets it by naming convention.
+                if (segment.page.BindingContext == null)
+                    ViewModelLocator.SetAutowireViewModel(segment.page, true);
+                if (segment.page is NavigationPage stack)
+                    stack.Popped += OnPopped;
                 Notify<INavigationAware>(segment.page, a => a.OnNavigatingTo(segment.parameters));
+            }
             for (var i = 0; i < segments.Count - 1; i++)
                 await Attach(segments[i].page, segments[i + 1].page);
 
@@ -122,6 +130,14 @@ namespace Prism.Navigation
                 Notify<IDestructible>(gone, d => d.Destroy());
             foreach (var segment in segments)
                 Notify<INavigatedAware>(segment.page, a => a.OnNavigatedTo(segment.parameters));
+        }
+
+        /// <summary>Going back: the page left is told and destroyed, the page shown again is told.</summary>
+        static void OnPopped(object sender, NavigationEventArgs e)
+        {
+            Notify<INavigatedAware>(e.Page, a => a.OnNavigatedFrom(new NavigationParameters()));
+            Notify<IDestructible>(e.Page, d => d.Destroy());
+            Notify<INavigatedAware>(((NavigationPage)sender).CurrentPage, a => a.OnNavigatedTo(new NavigationParameters()));
         }
 
         static async Task Attach(Page parent, Page child)
