@@ -78,6 +78,11 @@ namespace ZalvoLio
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<CustomMasterDetailPage>();
             containerRegistry.RegisterForNavigation<DirectionsPage>();
+            containerRegistry.RegisterForNavigation<MapAllPage>();
+            containerRegistry.RegisterForNavigation<MapNavigateRouteReroutingPage>();
+            containerRegistry.RegisterForNavigation<MapNavigateRouteDemoPage>();
+            containerRegistry.RegisterForNavigation<DatabasePage>();
+            containerRegistry.RegisterForNavigation<AboutPage>();
             containerRegistry.RegisterForNavigation<ActivatePage>();
             containerRegistry.RegisterForNavigation<LoginPage>();
             containerRegistry.RegisterForNavigation<SyncPage>();

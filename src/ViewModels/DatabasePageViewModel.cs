@@ -50,6 +50,12 @@ namespace ZalvoLio.ViewModels
 
         public int SelectedIndex { get; set; }
 
+        private readonly ILocationRepository _locationRepository;
+        private readonly IDeliveryRepository _deliveryRepository;
+        private readonly IProductRepository _productRepository;
+        private readonly IRouteRepository _routeRepository;
+        private readonly IVacationRepository _vacationRepository;
+
         public DatabasePageViewModel(ILocationRepository locationRepository,
                                      IDeliveryRepository deliveryRepository,
                                      IProductRepository productRepository,
@@ -58,6 +64,11 @@ namespace ZalvoLio.ViewModels
                                      INavigationService navigationService) : base(navigationService)
         {
             this.Title = "Database";
+            _locationRepository = locationRepository;
+            _deliveryRepository = deliveryRepository;
+            _productRepository = productRepository;
+            _routeRepository = routeRepository;
+            _vacationRepository = vacationRepository;
             OnSyncDownCommand = new DelegateCommand<string>(SyncDownAsync);
             OnSyncUpCommand = new DelegateCommand<string>(SyncUpAsync);
             OnDeleteCommand = new DelegateCommand<string>(DeleteAsync);
@@ -169,14 +180,19 @@ namespace ZalvoLio.ViewModels
         private async void SyncDownAsync(string page)
         {
             this.IsBusy = true;
-
+            await _locationRepository.GetItemsAsync(false);
+            await _deliveryRepository.GetItemsAsync(false);
+            await _productRepository.GetItemsAsync(false);
+            await _routeRepository.GetItemsAsync(false);
+            await _vacationRepository.GetItemsAsync(false);
             this.IsBusy = false;
         }
 
         private async void SyncUpAsync(string page)
         {
             this.IsBusy = true;
-
+            await _deliveryRepository.PostItemsAsync();
+            await _locationRepository.PostItemsAsync();
             this.IsBusy = false;
         }
 
