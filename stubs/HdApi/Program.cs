@@ -13,6 +13,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 
 namespace HdApi
 {
@@ -22,7 +23,9 @@ namespace HdApi
 
         public static WebApplication Build(string[] args, Store store = null)
         {
-            var app = WebApplication.CreateBuilder(args).Build();
+            var builder = WebApplication.CreateBuilder(args);
+            builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+            var app = builder.Build();
             store = store ?? Store.Load();
 
             app.MapGet("/api/EndPoint/GetHomeDelivery/{group}/{user}/{password}", (HttpRequest request, string group) =>

@@ -30,6 +30,10 @@ namespace Phone
         public PhoneHost(string[] args)
         {
             var ios = args.Contains("--ios");
+            // A new phone: its own location sensor, permission answers and network.
+            CrossGeolocator.Device = new DeviceGeolocator();
+            Plugin.Permissions.CrossPermissions.Current = new Plugin.Permissions.DevicePermissions();
+            Connectivity.NetworkAccess = args.Contains("--offline") ? NetworkAccess.None : NetworkAccess.Internet;
             Platform = new PhonePlatform(ios ? Device.iOS : Device.Android);
             Device.PlatformServices = Platform;
             Device.SetIdiom(TargetIdiom.Phone);

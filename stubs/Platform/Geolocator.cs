@@ -91,7 +91,7 @@ namespace Plugin.Geolocator
 
     public static class CrossGeolocator
     {
-        public static DeviceGeolocator Device { get; } = new DeviceGeolocator();
+        public static DeviceGeolocator Device { get; set; } = new DeviceGeolocator();
 
         public static IGeolocator Current => Device;
     }

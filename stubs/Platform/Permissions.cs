@@ -46,6 +46,6 @@ namespace Plugin.Permissions
 
     public static class CrossPermissions
     {
-        public static DevicePermissions Current { get; } = new DevicePermissions();
+        public static DevicePermissions Current { get; set; } = new DevicePermissions();
     }
 }
