@@ -809,7 +809,8 @@ namespace ZalvoLio.Data
                         del.GeoLatitude = _latitude;
                         del.GeoLongitude = _longitude;
                         del.GeoAccuracy = _accuracy;
-                        SaveDeliveryAsync(del, false);
+                        // Waited for, so the caller reads the new rows straight after.
+                        SaveDeliveryAsync(del, false).Wait();
                     }
                 }
                 catch (Exception ex)

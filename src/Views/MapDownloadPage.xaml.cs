@@ -66,6 +66,9 @@ namespace ZalvoLio.Views
             }
             catch (OperationCanceledException)
             {
+                // Remove the Wait Page, as the download's other callers do.
+                await Application.Current.MainPage.Navigation.PopModalAsync(false);
+
                 // Display a message.
                 await Application.Current.MainPage.DisplayAlert("", "Download cancelled", "OK");
             }

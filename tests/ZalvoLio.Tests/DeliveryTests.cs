@@ -113,6 +113,17 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void MapOnAnIPhoneOffersTheMyLocationButton()
+        {
+            using var service = new Service();
+            var phone = Phones.Activate(service, platform: "--ios");
+            phone.Execute("gps 39.7000 -89.7000");
+            var map = Tap(phone, "101 Oak St", "Map");
+            Assert.Contains("my location: (39.7, -89.7)", map);
+            Assert.Contains("[My Location]", map);
+        }
+
+        [Fact]
         public void SingleCopyCountsAreSavedInTheListOrOnTheSingleCopyPage()
         {
             using var service = new Service();

@@ -50,9 +50,9 @@ namespace ZalvoLio.Tests
         }
 
         /// <summary>Activates a fresh phone against the service and waits for today's deliveries.</summary>
-        public static PhoneHost Activate(Service service, string group = "demo", string user = "news", string data = null)
+        public static PhoneHost Activate(Service service, string group = "demo", string user = "news", string data = null, string platform = "--android")
         {
-            var phone = StartIn(data, service.Preferences());
+            var phone = StartIn(data, service.Preferences(platform));
             phone.Execute("ok");
             phone.Execute("type GroupId " + group);
             phone.Execute("type UserId " + user);
