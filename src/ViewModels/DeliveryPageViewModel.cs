@@ -108,44 +108,11 @@ namespace ZalvoLio.ViewModels
                         await App.Database.CreateSingleCopyDeliveryRecords(location.LocationID, publicationIds, App.EditionID, App.EditionInDate, false);
                     }
 
-                    rows.Add(new DeliveryLocation()
-                    {
-                        Active = location.Active,
-                        City = location.City,
-                        Comment = location.Comment,
-                        Directions = location.Directions,
-                        DoNotDeliver = location.DoNotDeliver,
-                        ExtraInfo = location.ExtraInfo,
-                        HierarchyID = location.HierarchyID,
-                        Instructions = location.Instructions,
-                        Latitude = location.Latitude,
-                        Longitude = location.Longitude,
-                        LocationID = location.LocationID,
-                        LocationName = location.LocationName,
-                        Publications = string.Join(", ", due.Select(p => p.ProductName)),
-                        PublicationIds = publicationIds,
-                        PublicationsAbv = string.Join(", ", due.Select(p => p.ProductAbbv)),
-                        RouteID = location.RouteID,
-                        S1 = location.S1,
-                        S2 = location.S2,
-                        S3 = location.S3,
-                        State = location.State,
-                        Street1 = location.Street1,
-                        Street2 = location.Street2,
-                        Street3 = location.Street3,
-                        SyncFlag = location.SyncFlag,
-                        Systime = location.Systime,
-                        TypeID = location.TypeID,
-                        UpdateDate = location.UpdateDate,
-                        VIP = location.VIP,
-                        Zip = location.Zip,
-                        DistanceFrom = Utility.CalculateDistance(latitude, longitude, Convert.ToDouble(location.Latitude), Convert.ToDouble(location.Longitude)),
-                        IsSingleCopy = location.IsSingleCopy,
-                        IsTmc = location.IsTmc,
-                        SingleCopyDeliveries = location.IsSingleCopy
-                            ? DeliverySingleCopyPageViewModel.GetSingleCopyDeliveries(location.LocationID, publicationIds, App.EditionID, App.EditionInDate, productNames)
-                            : new List<SingleCopyDelivery>()
-                    });
+                    List<SingleCopyDelivery> singleCopyDeliveries = location.IsSingleCopy
+                        ? DeliverySingleCopyPageViewModel.GetSingleCopyDeliveries(location.LocationID, publicationIds, App.EditionID, App.EditionInDate, productNames)
+                        : new List<SingleCopyDelivery>();
+                    rows.Add(DeliverySingleCopyPageViewModel.CreateDeliveryLocation(location, string.Join(", ", due.Select(p => p.ProductName)), publicationIds,
+                        string.Join(", ", due.Select(p => p.ProductAbbv)), location.Directions, latitude, longitude, singleCopyDeliveries));
                 }
 
                 if (_day == "delivered")

@@ -199,43 +199,8 @@ namespace ZalvoLio.ViewModels
 
                         List<SingleCopyDelivery> mySingleCopyDeliveries = GetSingleCopyDeliveries(location.LocationID, myLocationPublicationsDictionary[location.LocationID], App.EditionID, App.EditionInDate, productDictionary);
                         
-                        tmpDeliveryLocations.Add(new DeliveryLocation()
-                        {
-                            Active = location.Active,
-                            City = location.City,
-                            Comment = location.Comment,
-                            Directions = App.UseSequence ? location.Directions : "",
-                            DoNotDeliver = location.DoNotDeliver,
-                            ExtraInfo = location.ExtraInfo,
-                            HierarchyID = location.HierarchyID,
-                            Instructions = location.Instructions,
-                            Latitude = location.Latitude,
-                            Longitude = location.Longitude,
-                            LocationID = location.LocationID,
-                            LocationName = location.LocationName,
-                            Publications = locationPublications,
-                            PublicationIds = myLocationPublicationsDictionary[location.LocationID],
-                            PublicationsAbv = locationPublicationsAbv,
-                            RouteID = location.RouteID,
-                            S1 = location.S1,
-                            S2 = location.S2,
-                            S3 = location.S3,
-                            State = location.State,
-                            Street1 = location.Street1,
-                            Street2 = location.Street2,
-                            Street3 = location.Street3,
-                            SyncFlag = location.SyncFlag,
-                            Systime = location.Systime,
-                            TypeID = location.TypeID,
-                            UpdateDate = location.UpdateDate,
-                            VIP = location.VIP,
-                            Zip = location.Zip,
-                            DistanceFrom = Utility.CalculateDistance(d1, d2, Convert.ToDouble(location.Latitude), (Convert.ToDouble(location.Longitude))),
-                            AlreadyAlerted = false,
-                            IsSingleCopy = location.IsSingleCopy,
-                            IsTmc = location.IsTmc,
-                            SingleCopyDeliveries = mySingleCopyDeliveries
-                        });
+                        tmpDeliveryLocations.Add(CreateDeliveryLocation(location, locationPublications, myLocationPublicationsDictionary[location.LocationID], locationPublicationsAbv,
+                            App.UseSequence ? location.Directions : "", d1, d2, mySingleCopyDeliveries));
                     }
 
                     if (!App.UseSequence)
@@ -260,6 +225,51 @@ namespace ZalvoLio.ViewModels
             IsBusy = false;
             
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// A stop's row for the list, with its products and its distance from (d1, d2).
+        /// </summary>
+        internal static DeliveryLocation CreateDeliveryLocation(Location location, string publications, List<string> publicationIds, string publicationsAbv,
+            string directions, double d1, double d2, List<SingleCopyDelivery> singleCopyDeliveries)
+        {
+            return new DeliveryLocation()
+            {
+                Active = location.Active,
+                City = location.City,
+                Comment = location.Comment,
+                Directions = directions,
+                DoNotDeliver = location.DoNotDeliver,
+                ExtraInfo = location.ExtraInfo,
+                HierarchyID = location.HierarchyID,
+                Instructions = location.Instructions,
+                Latitude = location.Latitude,
+                Longitude = location.Longitude,
+                LocationID = location.LocationID,
+                LocationName = location.LocationName,
+                Publications = publications,
+                PublicationIds = publicationIds,
+                PublicationsAbv = publicationsAbv,
+                RouteID = location.RouteID,
+                S1 = location.S1,
+                S2 = location.S2,
+                S3 = location.S3,
+                State = location.State,
+                Street1 = location.Street1,
+                Street2 = location.Street2,
+                Street3 = location.Street3,
+                SyncFlag = location.SyncFlag,
+                Systime = location.Systime,
+                TypeID = location.TypeID,
+                UpdateDate = location.UpdateDate,
+                VIP = location.VIP,
+                Zip = location.Zip,
+                DistanceFrom = Utility.CalculateDistance(d1, d2, Convert.ToDouble(location.Latitude), (Convert.ToDouble(location.Longitude))),
+                AlreadyAlerted = false,
+                IsSingleCopy = location.IsSingleCopy,
+                IsTmc = location.IsTmc,
+                SingleCopyDeliveries = singleCopyDeliveries
+            };
         }
 
         internal static List<SingleCopyDelivery> GetSingleCopyDeliveries(string locationID, List<string> myPublicationIDs, int editionID, string editionInDate, Dictionary<string, string> myDistinctProductDictionary)
