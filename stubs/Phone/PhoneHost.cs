@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using Plugin.Geolocator;
+using Prism.Navigation;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Essentials;
@@ -65,22 +66,7 @@ namespace Phone
         }
 
         /// <summary>The page the user sees: the top modal page, else the shown page inside the main page.</summary>
-        public Page CurrentPage
-        {
-            get
-            {
-                var page = App.MainPage?.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
-                while (true)
-                {
-                    if (page is FlyoutPage flyout)
-                        page = flyout.IsPresented ? flyout.Flyout : flyout.Detail;
-                    else if (page is NavigationPage navigation && navigation.CurrentPage != null)
-                        page = navigation.CurrentPage;
-                    else
-                        return page;
-                }
-            }
-        }
+        public Page CurrentPage => PageNavigationService.CurrentPage(App);
 
         /// <summary>Carries out one command line and returns the screen after it.</summary>
         public string Execute(string line)
@@ -147,28 +133,8 @@ namespace Phone
             return text.ToString();
         }
 
-        IEnumerable<Page> AllPages()
-        {
-            var roots = new List<Page> { App.MainPage };
-            if (App.MainPage != null)
-                roots.AddRange(App.MainPage.Navigation.ModalStack);
-            var stack = new Stack<Page>(roots.Where(p => p != null));
-            while (stack.Count > 0)
-            {
-                var page = stack.Pop();
-                yield return page;
-                if (page is FlyoutPage flyout)
-                {
-                    if (flyout.Flyout != null) stack.Push(flyout.Flyout);
-                    if (flyout.Detail != null) stack.Push(flyout.Detail);
-                }
-                else if (page is NavigationPage navigation)
-                {
-                    foreach (var child in navigation.Navigation.NavigationStack)
-                        stack.Push(child);
-                }
-            }
-        }
+        IEnumerable<Page> AllPages() =>
+            App.MainPage == null ? Enumerable.Empty<Page>() : new[] { App.MainPage }.Concat(App.MainPage.Navigation.ModalStack).SelectMany(PageNavigationService.Tree);
 
         void Render(Element element, string row, List<string> lines)
         {
