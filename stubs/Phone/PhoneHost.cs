@@ -186,8 +186,10 @@ namespace Phone
                 lines.Add("  pin " + pin.Label + ", " + pin.Address + " (" + pin.Position + ")");
             foreach (var element in map.MapElements)
                 lines.Add("  " + element.GetType().Name.ToLowerInvariant() + ": " + string.Join(" -> ", element.Geopath.Select(p => "(" + p + ")")));
-            if (map.IsShowingUser)
-                lines.Add("  my location: " + (CrossGeolocator.Current.IsGeolocationEnabled ? "(" + CrossGeolocator.Current.GetPositionAsync().Result.Latitude + ", " + CrossGeolocator.Current.GetPositionAsync().Result.Longitude + ")" : "unknown"));
+            if (!map.IsShowingUser)
+                return;
+            var position = CrossGeolocator.Current.IsGeolocationEnabled ? CrossGeolocator.Current.GetPositionAsync().Result : null;
+            lines.Add("  my location: " + (position != null ? "(" + position.Latitude + ", " + position.Longitude + ")" : "unknown"));
         }
 
         void RenderList(ListView list, string row, List<string> lines)
