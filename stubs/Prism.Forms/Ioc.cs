@@ -34,7 +34,7 @@ namespace Prism.Ioc
         {
             if (!pages.TryGetValue(name, out var type))
                 throw new KeyNotFoundException($"No page is registered for navigation as '{name}'.");
-            return (Page)Resolve(type);
+            return (Page)Activator.CreateInstance(type);
         }
 
         /// <summary>
