@@ -62,14 +62,15 @@ namespace ZalvoLio.ViewModels
             string[] routes = string.IsNullOrEmpty(App.MergeRouteNumber) ? new[] { App.RouteNumber } : App.MergeRouteNumber.Split(',');
             foreach (string route in routes)
             {
-                // A carrier's lists hold all its routes' stops, so each route keeps only its own.
-                foreach (Location stop in App.Database.GetDeliveryLocationsByRouteIDAsync(route, specialInstructionsOnly).Result.Where(s => s.RouteID == route).OrderBy(s => s.S1))
+                // A carrier's lists hold all its routes' stops: the account's own id (its carrier id)
+                // shows them all, and a chosen or merged route keeps only its own.
+                foreach (Location stop in App.Database.GetDeliveryLocationsByRouteIDAsync(route, specialInstructionsOnly).Result.Where(s => route == Helpers.Settings.GetPreference("RouteNumber") || s.RouteID == route).OrderBy(s => s.S1))
                 {
                     yield return new Pin
                     {
                         Position = new Position(Convert.ToDouble(stop.Latitude), Convert.ToDouble(stop.Longitude)),
                         Type = PinType.Place,
-                        Label = route + " #" + stop.S1,
+                        Label = stop.RouteID + " #" + stop.S1,
                         Address = stop.Street1 + "," + stop.City + " " + stop.State,
                         Id = stop.LocationID
                     };

@@ -38,13 +38,18 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
-        public void OneChosenRouteOrSeveralMergedOpenTheirStopsOnTheRouteMap()
+        public void ACarriersStopsOrTheChosenOrMergedRoutesOwnOpenOnTheRouteMap()
         {
             using var service = new Service();
             var phone = Phones.Activate(service, "acme", "carrier");
+            Assert.Contains("Downloading data", Open(phone, "Route Navigation"));
+            var all = phone.Until(s => s.Contains("== Route Navigation =="));
+            Assert.Contains("pin A1 #2, 12 North Rd", all);
+            Assert.Contains("pin A2 #1, 21 South Rd", all);
+
             Open(phone, "Select or Merge Routes");
             phone.Execute("tap 2 Acme South");
-            Assert.Contains("Downloading data", phone.Execute("tap Select or Merge Routes"));
+            phone.Execute("tap Select or Merge Routes");
             var one = phone.Until(s => s.Contains("== Route Navigation =="));
             Assert.Contains("pin A2 #1, 21 South Rd", one);
             Assert.DoesNotContain("A1 #", one);
