@@ -60,11 +60,12 @@ namespace ZalvoLio.ViewModels
             }
             bool.TryParse(App.SpecialInstructionsOnly, out bool specialInstructionsOnly);
             string[] routes = string.IsNullOrEmpty(App.MergeRouteNumber) ? new[] { App.RouteNumber } : App.MergeRouteNumber.Split(',');
+            string ownRoute = Helpers.Settings.GetPreference("RouteNumber");
             foreach (string route in routes)
             {
                 // A carrier's lists hold all its routes' stops: the account's own id (its carrier id)
                 // shows them all, and a chosen or merged route keeps only its own.
-                foreach (Location stop in App.Database.GetDeliveryLocationsByRouteIDAsync(route, specialInstructionsOnly).Result.Where(s => route == Helpers.Settings.GetPreference("RouteNumber") || s.RouteID == route).OrderBy(s => s.S1))
+                foreach (Location stop in App.Database.GetDeliveryLocationsByRouteIDAsync(route, specialInstructionsOnly).Result.Where(s => route == ownRoute || s.RouteID == route).OrderBy(s => s.S1))
                 {
                     yield return new Pin
                     {
