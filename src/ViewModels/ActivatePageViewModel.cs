@@ -241,7 +241,7 @@ namespace ZalvoLio.ViewModels
                 string username = "HomeDelivery";
                 string password = "<password>";
                 string endPointService = Settings.GetPreference("EndPointService");
-                string syncEndPointUrl = (endPointService != "!!!xxx!!!" ? endPointService : "http://ep.endpoint.example") + "/api/EndPoint/GetHomeDelivery/" + GroupId + "/" + username + "/" + password;
+                string syncEndPointUrl = (endPointService != "!!!xxx!!!" ? endPointService : "http://ep.endpoint.example") + "/api/EndPoint/GetHomeDelivery/" + Uri.EscapeDataString(GroupId) + "/" + Uri.EscapeDataString(username) + "/" + Uri.EscapeDataString(password);
 
                 SyncEndPoint syncEndPoint = await _syncEndPointRepository.GetItemAsync(syncEndPointUrl);
                 if (syncEndPoint != null)
@@ -267,7 +267,7 @@ namespace ZalvoLio.ViewModels
         {
             var retValue = false;
 
-            string apiAccountLogin = endPoint + "/hdapi/accounts/get/" + App.CompanyId + "/" + UserId + "/" + Password;
+            string apiAccountLogin = endPoint + "/hdapi/accounts/get/" + App.CompanyId + "/" + Uri.EscapeDataString(UserId) + "/" + Uri.EscapeDataString(Password);
             Account account = await _accountRepository.GetItemAsync(apiAccountLogin);
             if (account != null)
             {

@@ -133,6 +133,11 @@ namespace ZalvoLio.ViewModels
             }
             catch (Exception ex)
             {
+                // Remove the wait page when the download failed after showing it.
+                if (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is WaitPage)
+                {
+                    await Application.Current.MainPage.Navigation.PopModalAsync(false);
+                }
                 await Application.Current.MainPage.DisplayAlert("", "Exception occurred on OnItemTapped. Exception = " + ex, "OK");
             }
 
@@ -177,6 +182,11 @@ namespace ZalvoLio.ViewModels
             }
             catch (Exception ex)
             {
+                // Remove the wait page when the download failed after showing it.
+                if (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is WaitPage)
+                {
+                    await Application.Current.MainPage.Navigation.PopModalAsync(false);
+                }
                 await Application.Current.MainPage.DisplayAlert("", "Exception occurred on OnItemTapped. Exception = " + ex, "OK");
             }
 

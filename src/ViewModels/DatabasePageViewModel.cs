@@ -91,7 +91,9 @@ namespace ZalvoLio.ViewModels
                     MyTables.Add(item.name, item.name);
                 }
 
+                RaisePropertyChanged(nameof(PickerItemList));
                 this.SelectedIndex = 0;
+                RaisePropertyChanged(nameof(SelectedIndex));
             }
             catch (Exception ex)
             {

@@ -86,6 +86,7 @@ namespace ZalvoLio.ViewModels
                         Helpers.Settings.SetPreference("Active", active);
                         Helpers.Settings.SetPreference("CompanyId", companyId.ToString());
                         Helpers.Settings.SetPreference("Manager", manager);
+                        Helpers.Settings.SetPreference("IsCarrierRoute", App.IsCarrierRoute);
                         Helpers.Settings.SetPreference("RouteName", routeName);
                         Helpers.Settings.SetPreference("RouteNumber", routeNumber);
                         Helpers.Settings.SetPreference("PushRouteId", routeId);
@@ -128,6 +129,7 @@ namespace ZalvoLio.ViewModels
                     }
 
                     IsBusy = false;
+                    App.Syncing = false;
 
                     Device.BeginInvokeOnMainThread(() => {
                         DisplayInvalidLoginPrompt();
@@ -136,6 +138,12 @@ namespace ZalvoLio.ViewModels
                 catch (Exception ex)
                 {
                     Crashes.TrackError(ex);
+                    IsBusy = false;
+                    App.Syncing = false;
+
+                    Device.BeginInvokeOnMainThread(() => {
+                        DisplayInvalidLoginPrompt();
+                    });
                 }
             });
         }
@@ -167,7 +175,7 @@ namespace ZalvoLio.ViewModels
         public async Task<bool> ValidateCredentials()
         {
             var retValue = false;
-            var endpoint = endPoint + "/hdapi/accounts/get/" + App.CompanyId + "/" + UserId + "/" + Password;
+            var endpoint = endPoint + "/hdapi/accounts/get/" + App.CompanyId + "/" + Uri.EscapeDataString(UserId) + "/" + Uri.EscapeDataString(Password);
 
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {

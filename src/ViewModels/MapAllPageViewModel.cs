@@ -175,7 +175,7 @@ namespace ZalvoLio.ViewModels
 
                             Position = new Position(Convert.ToDouble(loc.Latitude), Convert.ToDouble(loc.Longitude)),
                             Type = PinType.Generic,
-                            Label = "Label",
+                            Label = matchProdName,
                             Address = loc.Street1 + "," + loc.City + " " + loc.State,
                             Id = loc.LocationID
 

@@ -8,9 +8,14 @@ namespace ZalvoLio.ViewModels
     /// </summary>
     public class MapPolyLinePageViewModel
     {
+        /// <summary>
+        /// The map with the line and the area, which the page shows.
+        /// </summary>
+        public Map Map { get; } = new Map();
+
         public MapPolyLinePageViewModel()
         {
-            Map _map = new Map();
+            Map _map = Map;
 
 
 

@@ -172,6 +172,11 @@ namespace ZalvoLio.ViewModels
             }
             catch (Exception ex)
             {
+                // Remove the wait page when the download failed after showing it.
+                if (Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is WaitPage)
+                {
+                    await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync(false);
+                }
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", "Exception occurred on OnItemTapped. Exception = " + ex, "OK");
             }
         }

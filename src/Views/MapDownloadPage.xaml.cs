@@ -74,6 +74,12 @@ namespace ZalvoLio.Views
             }
             catch (Exception ex)
             {
+                // Remove the Wait Page when the download failed after showing it.
+                if (Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is WaitPage)
+                {
+                    await Application.Current.MainPage.Navigation.PopModalAsync(false);
+                }
+
                 await Application.Current.MainPage.DisplayAlert("", "Exception occurred on OnItemTapped. Exception = " + ex.ToString(), "OK");
             }
         }

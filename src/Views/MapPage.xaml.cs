@@ -23,7 +23,6 @@ namespace ZalvoLio.Views
             if (Device.RuntimePlatform != "Android")
             {
                 locationTracker = DependencyService.Get<ILocationTracker>();
-                locationTracker.LocationChanged += OnLocationTracker;
                 myLocationButton.IsVisible = Device.RuntimePlatform != "Android";
             }
 
@@ -52,6 +51,7 @@ namespace ZalvoLio.Views
             // keeps the call from failing.
             if(Device.RuntimePlatform != "Android")
             {
+                locationTracker.LocationChanged += OnLocationTracker;
                 locationTracker.StartTracking();
             }
         }
@@ -63,6 +63,8 @@ namespace ZalvoLio.Views
             if(Device.RuntimePlatform != "Android")
             {
                 locationTracker.PauseTracking();
+                // The tracker is shared, so this page stops listening until it appears again.
+                locationTracker.LocationChanged -= OnLocationTracker;
             }
         }
 

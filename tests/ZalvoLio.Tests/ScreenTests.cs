@@ -2,8 +2,10 @@ using System.IO;
 using System.Linq;
 using HdApi;
 using Phone;
+using Xamarin.Essentials;
 using Xunit;
 using ZalvoLio.ArcGIS.Managers;
+using ZalvoLio.ArcGIS.Views;
 
 namespace ZalvoLio.Tests
 {
@@ -21,7 +23,8 @@ namespace ZalvoLio.Tests
         {
             using var service = new Service();
             var map = Open(Phones.Activate(service), "Map All");
-            Assert.Contains("pin Label, 202 Elm St,Springfield IL (39.801, -89.65)", map);
+            Assert.Contains("pin Daily News, 202 Elm St,Springfield IL (39.801, -89.65)", map);
+            Assert.Contains("pin Daily News, Sunday Star, 505 Depot Rd", map);
             Assert.DoesNotContain("303 Pine St", map);
         }
 
@@ -78,6 +81,25 @@ namespace ZalvoLio.Tests
             phone.Execute("tap Download Map");
             phone.Until(s => File.Exists(DataManager.GetDataFolder("routemap")) && s.Contains("[Download Map]"));
             Assert.DoesNotContain("Downloading data", phone.Execute("tap Download Map"));
+        }
+
+        [Fact]
+        public void AFailedMapDownloadTakesItsWaitPageAway()
+        {
+            using var service = new Service();
+            var phone = Phones.Activate(service);
+            Preferences.Set("OfflineMapPortal", service.Address + "/missing");
+            Open(phone, "Download Map");
+            phone.Execute("tap Download Map");
+
+            foreach (var menuItem in new[] { null, "Route Navigation", "Route Navigation Demo" })
+            {
+                if (menuItem != null)
+                    Open(phone, menuItem);
+                Assert.Contains("404", phone.Until(s => s.Contains("ALERT")));
+                phone.Execute("ok");
+                Assert.DoesNotContain(Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack, page => page is WaitPage);
+            }
         }
 
         [Fact]
