@@ -694,7 +694,7 @@ namespace ZalvoLio.Data
                         del.Systime = DateTime.Now.ToString();
                         del.UpdateDate = DateTime.Now.ToString();
                         del.SyncFlag = "1";
-                        SaveDeliveryAsync(del, false);
+                        SaveDeliveryAsync(del, false).Wait();
                     }
                 }
                 catch (Exception ex)
@@ -734,7 +734,7 @@ namespace ZalvoLio.Data
                         del.GeoAccuracy = _accuracy;
                         del.Systime = DateTime.Now.ToString();
                         del.UpdateDate = DateTime.Now.ToString();
-                        SaveDeliveryAsync(del, false);
+                        SaveDeliveryAsync(del, false).Wait();
                     }
                     else
                     {
@@ -755,7 +755,7 @@ namespace ZalvoLio.Data
                         del.GeoLatitude = _latitude;
                         del.GeoLongitude = _longitude;
                         del.GeoAccuracy = _accuracy;
-                        SaveDeliveryAsync(del, false);
+                        SaveDeliveryAsync(del, false).Wait();
                     }
                 }
                 catch (Exception ex)

@@ -10,6 +10,12 @@ namespace ZalvoLio.Helpers
 {
     public class PositionChange
     {
+        /// <summary>
+        /// Held while a position update walks and reorders App.LocationsBackground and while a
+        /// verified stop is taken out of it, so neither sees the other's half-done change.
+        /// </summary>
+        private static readonly object locationsLock = new object();
+
         public static void PositionChanged(object sender, PositionEventArgs e)
         {
             Task.Run(() =>
@@ -25,26 +31,29 @@ namespace ZalvoLio.Helpers
                 output += "\n" + $"Altitude Accuracy: {position.AltitudeAccuracy}";
 
                 output += "\nPositionChangedMulti";
-                if (App.LocationsBackground != null)
+                lock (locationsLock)
                 {
-                    foreach (var loc in App.LocationsBackground)
+                    if (App.LocationsBackground != null)
                     {
-                        loc.DistanceFrom = Utility.CalculateDistance(position.Latitude, position.Longitude, Convert.ToDouble(loc.Latitude), Convert.ToDouble(loc.Longitude));
-                        if (!(loc.IsTmc || loc.IsSingleCopy))
+                        foreach (var loc in App.LocationsBackground)
                         {
-                            VerifyHomeDelivery(loc, false);
+                            loc.DistanceFrom = Utility.CalculateDistance(position.Latitude, position.Longitude, Convert.ToDouble(loc.Latitude), Convert.ToDouble(loc.Longitude));
+                            if (!(loc.IsTmc || loc.IsSingleCopy))
+                            {
+                                VerifyHomeDelivery(loc, false);
+                            }
                         }
-                    }
 
-                    if (!App.UseSequence)
-                    {
-                        App.LocationsBackground = new List<DeliveryLocation>(App.LocationsBackground.OrderBy(x => x.DistanceFrom).ThenBy(x => x.S1).ToList());
-                    }
-                    else
-                    {
-                        App.LocationsBackground = new List<DeliveryLocation>(App.LocationsBackground.OrderBy(x => x.S1).ToList());
-                    }
+                        if (!App.UseSequence)
+                        {
+                            App.LocationsBackground = new List<DeliveryLocation>(App.LocationsBackground.OrderBy(x => x.DistanceFrom).ThenBy(x => x.S1).ToList());
+                        }
+                        else
+                        {
+                            App.LocationsBackground = new List<DeliveryLocation>(App.LocationsBackground.OrderBy(x => x.S1).ToList());
+                        }
 
+                    }
                 }
             });
         }
@@ -61,7 +70,8 @@ namespace ZalvoLio.Helpers
                 {
                     await App.Database.UpSertDeliveryRecord(location.LocationID, location.PublicationIds, App.EditionID, App.EditionInDate);
 
-                    App.LocationsBackground.Remove(location);
+                    lock (locationsLock)
+                        App.LocationsBackground.Remove(location);
                 });
             }
         }

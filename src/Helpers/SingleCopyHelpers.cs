@@ -227,7 +227,7 @@ namespace ZalvoLio.Helpers
                             break;
                         }
                     }
-                    else if (x == 0)
+                    else if (x == 0 || x == 7)
                     {
                         if (!pub.defSunday)
                         {

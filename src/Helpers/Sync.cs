@@ -26,54 +26,60 @@ namespace ZalvoLio.Helpers
                 {
                     App.Syncing = true;
 
-                    IDeliveryRepository _deliveryRepository = new DeliveryRepository(new DataService());
-                    ILocationRepository _locationRepository = new LocationRepository(new DataService());
-                    IProductRepository _productRepository = new ProductRepository(new DataService());
-                    IRouteRepository _routeRepository = new RouteRepository(new DataService());
-                    IVacationRepository _vacationRepository = new VacationRepository(new DataService());
-                    IVersionRepository _versionRepository = new VersionRepository(new DataService());
-                    ISyncTimeRepository _syncTimeReposiroty = new SyncTimeRepository(new DataService());
-                    IRouteLocationProductRepository _routeLocationProductRepository = new RouteLocationProductRepository(new DataService());
-                    IEditionRepository _editionRepository = new EditionRepository(new DataService());
-
-                    await _locationRepository.GetItemsAsync(all);
-                    await _routeLocationProductRepository.GetItemsAsync(all);
-
-                    await _deliveryRepository.GetItemsAsync(all);
-
-                    await _productRepository.GetItemsAsync(all);
-                    await _routeRepository.GetItemsAsync(all);
-                    await _editionRepository.GetItemsAsync(all);
-
-                    await _vacationRepository.GetItemsAsync(all);
-
-                    if (onLoad || App.PushIdChanged)
-                    {
-                        if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.LocationWhenInUse) == PermissionStatus.Granted)
-                        {
-                            App.LocationInUse = true;
-                        }
-
-                        await _versionRepository.PostItemAsync(GetVersionInfo());
-                        App.PushIdChanged = false;
-
-                        App.IsSingleCopy = await App.Database.IsSingleCopy();
-                    }
-
-                    await _deliveryRepository.PostItemsAsync();
-
-                    await _syncTimeReposiroty.GetAsync();
-
                     try
                     {
-                        await App.DeleteDeliveryNotUsedAsync();
-                    }
-                    catch (Exception e)
-                    {
-                        Crashes.TrackError(e);
-                    }
+                        IDeliveryRepository _deliveryRepository = new DeliveryRepository(new DataService());
+                        ILocationRepository _locationRepository = new LocationRepository(new DataService());
+                        IProductRepository _productRepository = new ProductRepository(new DataService());
+                        IRouteRepository _routeRepository = new RouteRepository(new DataService());
+                        IVacationRepository _vacationRepository = new VacationRepository(new DataService());
+                        IVersionRepository _versionRepository = new VersionRepository(new DataService());
+                        ISyncTimeRepository _syncTimeReposiroty = new SyncTimeRepository(new DataService());
+                        IRouteLocationProductRepository _routeLocationProductRepository = new RouteLocationProductRepository(new DataService());
+                        IEditionRepository _editionRepository = new EditionRepository(new DataService());
 
-                    App.Syncing = false;
+                        await _locationRepository.GetItemsAsync(all);
+                        await _routeLocationProductRepository.GetItemsAsync(all);
+
+                        await _deliveryRepository.GetItemsAsync(all);
+
+                        await _productRepository.GetItemsAsync(all);
+                        await _routeRepository.GetItemsAsync(all);
+                        await _editionRepository.GetItemsAsync(all);
+
+                        await _vacationRepository.GetItemsAsync(all);
+
+                        if (onLoad || App.PushIdChanged)
+                        {
+                            if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.LocationWhenInUse) == PermissionStatus.Granted)
+                            {
+                                App.LocationInUse = true;
+                            }
+
+                            await _versionRepository.PostItemAsync(GetVersionInfo());
+                            App.PushIdChanged = false;
+
+                            App.IsSingleCopy = await App.Database.IsSingleCopy();
+                        }
+
+                        await _deliveryRepository.PostItemsAsync();
+
+                        await _syncTimeReposiroty.GetAsync();
+
+                        try
+                        {
+                            await App.DeleteDeliveryNotUsedAsync();
+                        }
+                        catch (Exception e)
+                        {
+                            Crashes.TrackError(e);
+                        }
+                    }
+                    finally
+                    {
+                        // Cleared even when a step throws, or no later sync would run.
+                        App.Syncing = false;
+                    }
 
                     retValue = true;
                 }
@@ -93,7 +99,7 @@ namespace ZalvoLio.Helpers
             string password = Settings.GetPreference("Password");
             IAccountRepository repo = new AccountRepository(new DataService());
             var retValue = false;
-            var url = $"{syncUrl}/hdapi/accounts/get/{App.CompanyId}/{userName}/{password}";
+            var url = $"{syncUrl}/hdapi/accounts/get/{App.CompanyId}/{Uri.EscapeDataString(userName)}/{Uri.EscapeDataString(password)}";
 
             var result = await repo.GetItemAsync(url);
             if (result != null && result.Active != null)
@@ -164,7 +170,14 @@ namespace ZalvoLio.Helpers
             {
                 Task.Factory.StartNew(async () =>
                 {
-                    await SyncAsync(false, false, false);
+                    try
+                    {
+                        await SyncAsync(false, false, false);
+                    }
+                    catch (Exception ex)
+                    {
+                        Crashes.TrackError(ex);
+                    }
                     Device.BeginInvokeOnMainThread(() => ScheduleSyncTimer(minutes));
                 });
 

@@ -73,6 +73,7 @@ namespace ZalvoLio.Helpers
             }
             catch (Exception ex)
             {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
 
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)

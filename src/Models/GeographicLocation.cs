@@ -13,11 +13,11 @@ namespace ZalvoLio.Models
         public GeographicLocation(double latitude, double longitude)
             : this()
         {
-            // Wrap values over 90
-            this.Latitude = latitude % 90;
+            // Fold values past a pole back, so 91 becomes 89 and 90 stays 90
+            this.Latitude = Math.Abs(latitude) > 90 ? Math.Sign(latitude) * 180 - latitude : latitude;
 
-            // Wrap values over 180
-            this.Longitude = longitude % 180;
+            // Wrap values over 180 round the globe, so 190 becomes -170
+            this.Longitude = Math.IEEERemainder(longitude, 360);
         }
 
         /// <summary>

@@ -31,9 +31,9 @@ namespace ZalvoLio.Repository
             // The service sends the JSON array wrapped as a quoted string. This drops the outer
             // quotes and unescapes \" into ". Every '/' is removed, including ones inside values.
             // A response shorter than two characters throws here.
-            dataResult = dataResult.Remove(dataResult.Length - 1).Remove(0, 1).Replace("\\\"", "\"").Replace("/", "");
             if (dataResult != null)
             {
+                dataResult = dataResult.Remove(dataResult.Length - 1).Remove(0, 1).Replace("\\\"", "\"").Replace("/", "");
                 try
                 {
                     Accounts = JsonConvert.DeserializeObject<List<Account>>(dataResult);

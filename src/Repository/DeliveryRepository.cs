@@ -33,9 +33,9 @@ namespace ZalvoLio.Repository
             string dataResult = await _dataService.getDataFromService(App.SyncUrl + "/hdapi/delivery/get/" + App.CompanyId + "/"  + App.RouteNumber + "/" + search + "/" + App.IsCarrierRoute + "/" + App.DeviceId);
             // Same unwrapping as the account response: outer quotes dropped, \" unescaped, every
             // '/' removed.
-            dataResult = dataResult.Remove(dataResult.Length - 1).Remove(0, 1).Replace("\\\"", "\"").Replace("/", "");
             if (dataResult != null)
             {
+                dataResult = dataResult.Remove(dataResult.Length - 1).Remove(0, 1).Replace("\\\"", "\"").Replace("/", "");
                 try
                 {
                     // If parsing fails the list stays empty, so nothing is saved and an empty list

@@ -24,9 +24,9 @@ namespace ZalvoLio.Repository
       // The server sends the JSON list inside a quoted string. Dropping the first and last
       // characters and turning \" into " changes "[{\"Id\":1}]" into [{"Id":1}]. Every "/" is also
       // removed.
-      strResult = strResult.Remove(strResult.Length - 1).Remove(0, 1).Replace("\\\"", "\"").Replace("/", "");
       if (strResult != null)
       {
+        strResult = strResult.Remove(strResult.Length - 1).Remove(0, 1).Replace("\\\"", "\"").Replace("/", "");
         try
         {
           myLocations = JsonConvert.DeserializeObject<List<DeviceConfiguration>>(strResult);

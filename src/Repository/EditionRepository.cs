@@ -23,9 +23,9 @@ namespace ZalvoLio.Repository
       var strResult = await _dataService.getDataFromService($@"{App.SyncUrl}/hdapi/edition/get/{App.CompanyId}/{App.RouteNumber}");
       // Same unwrapping as for locations: the outer quote characters are dropped, \" becomes ",
       // and every "/" is removed.
-      strResult = strResult.Remove(strResult.Length - 1).Remove(0, 1).Replace("\\\"", "\"").Replace("/", "");
       if (strResult != null)
       {
+        strResult = strResult.Remove(strResult.Length - 1).Remove(0, 1).Replace("\\\"", "\"").Replace("/", "");
         try
         {
           Editions = JsonConvert.DeserializeObject<List<Edition>>(strResult);

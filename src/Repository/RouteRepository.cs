@@ -18,6 +18,7 @@ namespace ZalvoLio.Repository
         public async Task<IEnumerable<Route>> GetItemsAsync(bool all)
         {
             List<Route> Routes = new List<Route>();
+            bool read = false;
 
             string SyncType = (all) ? "all" : "syncDate";
             bool initialLoad = (SyncType == "all");
@@ -36,7 +37,7 @@ namespace ZalvoLio.Repository
                 responseData = responseData.Replace("\\\"", "\"");
                 responseData = responseData.Replace("/", "");
 
-                try { Routes = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Route>>(responseData); }
+                try { Routes = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Route>>(responseData); read = true; }
                 catch (Exception ex) { Microsoft.AppCenter.Crashes.Crashes.TrackError(ex); }
             }
 
@@ -49,8 +50,11 @@ namespace ZalvoLio.Repository
                     specInstFlag = true;
                 }
             }
-            //Persist in preferences for lock down and overlay of special instr locations
-            Helpers.Settings.SetPreference("SpecialInstructionsOnly", specInstFlag.ToString());
+            //Persist in preferences for lock down and overlay of special instr locations, when the routes were read
+            if (read)
+            {
+                Helpers.Settings.SetPreference("SpecialInstructionsOnly", specInstFlag.ToString());
+            }
 
             if (initialLoad)
             {

@@ -64,6 +64,7 @@ namespace ZalvoLio.Tests
             phone.Execute("type Password wrong");
             phone.Execute("tap Login");
             Assert.Contains("Invalid Login or no internet access", phone.Until(s => s.Contains("ALERT")));
+            Assert.False(App.Syncing);
 
             phone.Execute("ok");
             phone.Execute("type Password test");
@@ -71,6 +72,43 @@ namespace ZalvoLio.Tests
             phone.Until(s => s.Contains("== Today =="));
             Assert.Equal("101", Preferences.Get("CompanyId", null));
             Assert.Equal(8, App.Database.GetLocationsAsync().Result.Count);
+        }
+
+        [Fact]
+        public void LoginTakesTheAccountsOwnRouteModeAndAnyCharacterInAPassword()
+        {
+            using var service = new Service();
+            var phone = Phones.Start(service.Preferences());
+            phone.Execute("ok");
+            phone.Execute("type GroupId acme");
+            phone.Execute("type UserId north");
+            phone.Execute("type Password north#1");
+            phone.Execute("tap Login");
+            Assert.DoesNotContain("21 South Rd", phone.Until(s => s.Contains("11 North Rd")));
+
+            foreach (var (user, password, carrier) in new[] { ("carrier", "test", true), ("north", "north#1", false) })
+            {
+                phone.Execute("menu");
+                phone.Execute("tap Login");
+                phone.Execute("type UserId " + user);
+                phone.Execute("type Password " + password);
+                phone.Execute("tap Login");
+                var screen = phone.Until(s => s.Contains("== Today ==") && s.Contains("11 North Rd"));
+                Assert.Equal(carrier, screen.Contains("21 South Rd"));
+            }
+        }
+
+        [Fact]
+        public void LoginWithTheServiceDownSaysSoAndLeavesTheSyncFree()
+        {
+            using var service = new Service();
+            var phone = Phones.Activate(service);
+            service.Dispose();
+            phone.Execute("menu");
+            phone.Execute("tap Login");
+            phone.Execute("tap Login");
+            Assert.Contains("Invalid Login or no internet access", phone.Until(s => s.Contains("ALERT")));
+            Assert.False(App.Syncing);
         }
 
         [Fact]
@@ -141,6 +179,15 @@ namespace ZalvoLio.Tests
             Assert.Null(new AccountRepository(new Canned("\"not json\"")).GetItemAsync("x").Result.Active);
             var endPoint = new SyncEndPointRepository(new Canned("\"{\\\"EndPoint\\\":\\\"http://host\\\",\\\"Active\\\":\\\"1\\\"}\"")).GetItemAsync("x").Result;
             Assert.Equal("http://host", endPoint.EndPoint);
+
+            // A failed call reads as nothing, and keeps the route's special-instructions setting.
+            Phones.Start();
+            Preferences.Set("SpecialInstructionsOnly", "True");
+            Assert.Null(new AccountRepository(new Canned(null)).GetItemAsync("x").Result.Active);
+            Assert.Empty(new EditionRepository(new Canned(null)).GetItemsAsync(false).Result);
+            Assert.Empty(new DeviceConfigurationRepository(new Canned(null)).GetItemsAsync().Result);
+            Assert.Empty(new RouteRepository(new Canned("\"not json\"")).GetItemsAsync(false).Result);
+            Assert.Equal("True", Preferences.Get("SpecialInstructionsOnly", null));
         }
 
         class Canned : IDataService
