@@ -12,8 +12,10 @@ namespace ZalvoLio.Tests
             Assert.Contains("[GroupId: demo]", fresh);
             Assert.Contains("[UserId: news]", fresh);
 
-            var activated = Phones.Start("SyncUrl=http://127.0.0.1:9").Show();
-            Assert.Contains("== Sync ==", activated);
+            // Its sync is refused online, so Login comes up over the Sync page.
+            var activated = Phones.Start("SyncUrl=http://127.0.0.1:9");
+            activated.Until(s => s.Contains("== Login =="));
+            Assert.Contains("== Sync ==", activated.Execute("back"));
         }
     }
 }
