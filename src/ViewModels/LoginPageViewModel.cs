@@ -127,24 +127,19 @@ namespace ZalvoLio.ViewModels
 
                         return;
                     }
-
-                    IsBusy = false;
-                    App.Syncing = false;
-
-                    Device.BeginInvokeOnMainThread(() => {
-                        DisplayInvalidLoginPrompt();
-                    });
                 }
                 catch (Exception ex)
                 {
                     Crashes.TrackError(ex);
-                    IsBusy = false;
-                    App.Syncing = false;
-
-                    Device.BeginInvokeOnMainThread(() => {
-                        DisplayInvalidLoginPrompt();
-                    });
                 }
+
+                // A refused or failed login leaves the page usable and the sync free.
+                IsBusy = false;
+                App.Syncing = false;
+
+                Device.BeginInvokeOnMainThread(() => {
+                    DisplayInvalidLoginPrompt();
+                });
             });
         }
 

@@ -50,12 +50,13 @@ namespace ZalvoLio.Tests
         }
 
         /// <summary>Activates a fresh phone against the service and waits for today's deliveries.</summary>
-        public static PhoneHost Activate(Service service, string group = "demo", string user = "news", string data = null, string platform = "--android")
+        public static PhoneHost Activate(Service service, string group = "demo", string user = "news", string data = null, string platform = "--android", string password = "test")
         {
             var phone = StartIn(data, service.Preferences(platform));
             phone.Execute("ok");
             phone.Execute("type GroupId " + group);
             phone.Execute("type UserId " + user);
+            phone.Execute("type Password " + password);
             phone.Execute("tap Login");
             phone.Until(s => s.Contains("== Today =="));
             return phone;

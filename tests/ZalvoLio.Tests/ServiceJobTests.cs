@@ -78,12 +78,7 @@ namespace ZalvoLio.Tests
         public void LoginTakesTheAccountsOwnRouteModeAndAnyCharacterInAPassword()
         {
             using var service = new Service();
-            var phone = Phones.Start(service.Preferences());
-            phone.Execute("ok");
-            phone.Execute("type GroupId acme");
-            phone.Execute("type UserId north");
-            phone.Execute("type Password north#1");
-            phone.Execute("tap Login");
+            var phone = Phones.Activate(service, "acme", "north", password: "north#1");
             Assert.DoesNotContain("21 South Rd", phone.Until(s => s.Contains("11 North Rd")));
 
             foreach (var (user, password, carrier) in new[] { ("carrier", "test", true), ("north", "north#1", false) })
