@@ -10,9 +10,9 @@ namespace ZalvoLio.Views {
             resources.Add("inverter", new ZalvoLio.Converters.TmcColorConverter());
             resources.Add("DeliveryDateToDate", new ZalvoLio.Converters.DeliveryDateToDateConverter());
 
-            var homeDeliveryTemplate = new global::Xamarin.Forms.DataTemplate(LoadDataTemplate);
+            var homeDeliveryTemplate = new global::Xamarin.Forms.DataTemplate(CreateHomeDeliveryCell);
             resources.Add("homeDeliveryTemplate", homeDeliveryTemplate);
-            var tmcDeliveryTemplate = new global::Xamarin.Forms.DataTemplate(new k(this).LoadDataTemplate);
+            var tmcDeliveryTemplate = new global::Xamarin.Forms.DataTemplate(new TmcDeliveryTemplate(this).LoadDataTemplate);
             resources.Add("tmcDeliveryTemplate", tmcDeliveryTemplate);
             var singleCopySinglePubTemplate = new global::Xamarin.Forms.DataTemplate(CreateSingleCopySinglePubCell);
             resources.Add("singleCopySinglePubTemplate", singleCopySinglePubTemplate);
@@ -21,12 +21,12 @@ namespace ZalvoLio.Views {
             var singleCopyMultiPubTemplateDeliveryPage = new global::Xamarin.Forms.DataTemplate(CreateSingleCopyMultiPubCell);
             resources.Add("singleCopyMultiPubTemplateDeliveryPage", singleCopyMultiPubTemplateDeliveryPage);
 
-            ZalvoLio.Helpers.DeliveryTemplateSelector deliveryTemplateSelectorVariableName = new ZalvoLio.Helpers.DeliveryTemplateSelector();
-            deliveryTemplateSelectorVariableName.SingleCopySinglePubTemplate = singleCopySinglePubTemplate;
-            deliveryTemplateSelectorVariableName.SingleCopyMultiPubTemplate = singleCopyMultiPubTemplate;
-            deliveryTemplateSelectorVariableName.HomeDeliveryTemplate = homeDeliveryTemplate;
-            deliveryTemplateSelectorVariableName.TmcDeliveryTemplate = tmcDeliveryTemplate;
-            resources.Add("deliveryTemplateSelector", deliveryTemplateSelectorVariableName);
+            ZalvoLio.Helpers.DeliveryTemplateSelector deliveryTemplateSelector = new ZalvoLio.Helpers.DeliveryTemplateSelector();
+            deliveryTemplateSelector.SingleCopySinglePubTemplate = singleCopySinglePubTemplate;
+            deliveryTemplateSelector.SingleCopyMultiPubTemplate = singleCopyMultiPubTemplate;
+            deliveryTemplateSelector.HomeDeliveryTemplate = homeDeliveryTemplate;
+            deliveryTemplateSelector.TmcDeliveryTemplate = tmcDeliveryTemplate;
+            resources.Add("deliveryTemplateSelector", deliveryTemplateSelector);
 
             this.SetValue(global::Prism.Mvvm.ViewModelLocator.AutowireViewModelProperty, true);
             this.SetBinding(global::Xamarin.Forms.Page.TitleProperty, new global::Xamarin.Forms.Binding("Title"));
@@ -67,7 +67,7 @@ namespace ZalvoLio.Views {
             global::Xamarin.Forms.ListView MyPageName = new global::Xamarin.Forms.ListView();
             MyPageName.SetBinding(global::Xamarin.Forms.ItemsView<global::Xamarin.Forms.Cell>.ItemsSourceProperty, new global::Xamarin.Forms.Binding("Locations"));
             MyPageName.HasUnevenRows = true;
-            MyPageName.ItemTemplate = deliveryTemplateSelectorVariableName;
+            MyPageName.ItemTemplate = deliveryTemplateSelector;
             global::Xamarin.Forms.Grid.SetRow(MyPageName, 2);
             MyPageName.ItemSelected += this.MyPageName_ItemSelected;
             Grid0.Children.Add(MyPageName);

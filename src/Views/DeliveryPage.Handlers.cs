@@ -31,18 +31,5 @@ namespace ZalvoLio.Views
             entry.CursorPosition = 0;
             entry.SelectionLength = entry.Text?.Length ?? 0;
         }
-
-        private sealed partial class k
-        {
-            /// <summary>
-            /// The elements a cell looks through for resources and names, nearest first.
-            /// </summary>
-            private readonly object[] parentValues;
-
-            internal k(params object[] parentValues)
-            {
-                this.parentValues = parentValues;
-            }
-        }
     }
 }

@@ -4,8 +4,18 @@ namespace ZalvoLio.Views
 {
     public partial class DeliveryPage : ContentPage
     {
-        private sealed partial class k
+        private sealed class TmcDeliveryTemplate
         {
+            /// <summary>
+            /// The elements a cell looks through for resources and names, nearest first.
+            /// </summary>
+            private readonly object[] parentValues;
+
+            internal TmcDeliveryTemplate(params object[] parentValues)
+            {
+                this.parentValues = parentValues;
+            }
+
             /// <summary>
             /// Builds one cell per delivery item: address in row 0, publications in row 1, and the
             /// three action buttons in row 2.
