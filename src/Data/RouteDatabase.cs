@@ -578,15 +578,13 @@ namespace ZalvoLio.Data
 
             try
             {
-                bool Available = App.IsLocationAvailable();
                 string _latitude = string.Empty;
                 string _longitude = string.Empty;
                 string _accuracy = string.Empty;
-                if (Available == true)
+                if (App.IsLocationAvailable())
                 {
                     var locator = CrossGeolocator.Current;
                     locator.DesiredAccuracy = 50;
-                    decimal latitude = 0;
                     try
                     {
                         // A successful fix also updates App.Latitude and App.Longitude for the
@@ -595,10 +593,8 @@ namespace ZalvoLio.Data
                         _latitude = position.Latitude.ToString();
                         _longitude = position.Longitude.ToString();
                         _accuracy = position.Accuracy.ToString();
-                        latitude = Convert.ToDecimal(position.Latitude);
-                        decimal longitude = Convert.ToDecimal(position.Longitude);
-                        App.Latitude = latitude;
-                        App.Longitude = longitude;
+                        App.Latitude = Convert.ToDecimal(position.Latitude);
+                        App.Longitude = Convert.ToDecimal(position.Longitude);
                     }
                     catch (Exception ex)
                     {
@@ -630,25 +626,21 @@ namespace ZalvoLio.Data
         {
             try
             {
-                bool Available = App.IsLocationAvailable();
                 string _latitude = string.Empty;
                 string _longitude = string.Empty;
                 string _accuracy = string.Empty;
-                if (Available == true)
+                if (App.IsLocationAvailable())
                 {
                     var locator = CrossGeolocator.Current;
                     locator.DesiredAccuracy = 50;
-                    decimal latitude = 0;
                     try
                     {
                         var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(3), null, true);
                         _latitude = position.Latitude.ToString();
                         _longitude = position.Longitude.ToString();
                         _accuracy = position.Accuracy.ToString();
-                        latitude = Convert.ToDecimal(position.Latitude);
-                        decimal longitude = Convert.ToDecimal(position.Longitude);
-                        App.Latitude = latitude;
-                        App.Longitude = longitude;
+                        App.Latitude = Convert.ToDecimal(position.Latitude);
+                        App.Longitude = Convert.ToDecimal(position.Longitude);
                     }
                     catch (Exception ex)
                     {
@@ -741,8 +733,7 @@ namespace ZalvoLio.Data
                         Delivery del = new Delivery();
                         del.DeliveryID = deliveryId;
                         del.CorporateID = Convert.ToInt32(App.CompanyId);
-                        string publicationId = Id;
-                        del.ProductID = publicationId;
+                        del.ProductID = Id;
                         del.LocationID = LocationId;
                         del.EditionID = EditionId;
                         del.DeliveryDate = editionInDate;
@@ -788,15 +779,14 @@ namespace ZalvoLio.Data
                         Delivery del = new Delivery();
                         del.DeliveryID = deliveryId;
                         del.CorporateID = Convert.ToInt32(App.CompanyId);
-                        string publicationId = Id;
-                        del.ProductID = publicationId;
+                        del.ProductID = Id;
                         del.LocationID = LocationId;
                         del.EditionID = EditionId;
                         del.DeliveryDate = editionInDate;
                         del.PaperDate = editionInDate;
                         // The starting quantity comes from the same weekday's row a week earlier,
                         // or 1 when there is none.
-                        del.QuantityIn = CreaterQuantityInSingleCopy(LocationId, publicationId, EditionId, editionInDate);
+                        del.QuantityIn = CreateQuantityInSingleCopy(LocationId, Id, EditionId, editionInDate);
                         if (verified == true)
                         {
                             del.Active = "1";
@@ -827,9 +817,9 @@ namespace ZalvoLio.Data
         /// date not in "yyyyMMdd" form throws from ParseExact before the try block, so it is not
         /// caught here.
         /// </summary>
-        private int CreaterQuantityInSingleCopy(string locationId, string pubId, int editionId, string editionInDate)
+        private int CreateQuantityInSingleCopy(string locationId, string pubId, int editionId, string editionInDate)
         {
-            DateTime dt = DateTime.ParseExact(editionInDate, "yyyyMMdd", CultureInfo.InvariantCulture); ;
+            DateTime dt = DateTime.ParseExact(editionInDate, "yyyyMMdd", CultureInfo.InvariantCulture);
             string previousEditionInDate = dt.AddDays(-7).ToString("yyyyMMdd");
             string deliveryId = previousEditionInDate + App.CompanyId + pubId + editionId.ToString() + locationId;
 
@@ -858,25 +848,21 @@ namespace ZalvoLio.Data
         /// </summary>
         public async Task ProcessUpdateSingleCopyDeliveryRecords(Delivery delivery, bool verified, bool thisWeeksDeliveries)
         {
-            bool Available = App.IsLocationAvailable();
             string _latitude = "0";
             string _longitude = "0";
             string _accuracy = "0";
-            if (Available == true)
+            if (App.IsLocationAvailable())
             {
                 var locator = CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
-                decimal latitude = 0;
                 try
                 {
                     var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(3), null, true);
                     _latitude = position.Latitude.ToString();
                     _longitude = position.Longitude.ToString();
                     _accuracy = position.Accuracy.ToString();
-                    latitude = Convert.ToDecimal(position.Latitude);
-                    decimal longitude = Convert.ToDecimal(position.Longitude);
-                    App.Latitude = latitude;
-                    App.Longitude = longitude;
+                    App.Latitude = Convert.ToDecimal(position.Latitude);
+                    App.Longitude = Convert.ToDecimal(position.Longitude);
                 }
                 catch (Exception ex)
                 {
@@ -1008,7 +994,7 @@ namespace ZalvoLio.Data
         internal Task SaveDeviceConfigurationAsync(DeviceConfiguration item)
         {
 
-            if (GetMobileConfigurationAsync(item.DeviceConfigurationID).Result != 0)
+            if (GetDeviceConfigurationAsync(item.DeviceConfigurationID).Result != 0)
             {
                 return database.UpdateAsync(item);
             }
@@ -1023,7 +1009,7 @@ namespace ZalvoLio.Data
             return database.Table<DeviceConfiguration>().ToListAsync();
         }
 
-        public Task<int> GetMobileConfigurationAsync(int id)
+        public Task<int> GetDeviceConfigurationAsync(int id)
         {
             return database.Table<DeviceConfiguration>().Where(i => i.DeviceConfigurationID == id).CountAsync();
         }

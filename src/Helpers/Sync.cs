@@ -34,7 +34,7 @@ namespace ZalvoLio.Helpers
                         IRouteRepository _routeRepository = new RouteRepository(new DataService());
                         IVacationRepository _vacationRepository = new VacationRepository(new DataService());
                         IVersionRepository _versionRepository = new VersionRepository(new DataService());
-                        ISyncTimeRepository _syncTimeReposiroty = new SyncTimeRepository(new DataService());
+                        ISyncTimeRepository _syncTimeRepository = new SyncTimeRepository(new DataService());
                         IRouteLocationProductRepository _routeLocationProductRepository = new RouteLocationProductRepository(new DataService());
                         IEditionRepository _editionRepository = new EditionRepository(new DataService());
 
@@ -64,7 +64,7 @@ namespace ZalvoLio.Helpers
 
                         await _deliveryRepository.PostItemsAsync();
 
-                        await _syncTimeReposiroty.GetAsync();
+                        await _syncTimeRepository.GetAsync();
 
                         try
                         {

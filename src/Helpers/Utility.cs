@@ -27,7 +27,7 @@ namespace ZalvoLio.Helpers
             return distance;
         }
 
-        public static async Task<bool> RequestLocationPersmission()
+        public static async Task<bool> RequestLocationPermission()
         {
             bool returnvalue = false;
 

@@ -27,7 +27,7 @@ namespace ZalvoLio.Repository
         {
             var Deliveries = new List<Delivery>();
             string search = (all) ? "all" : "syncDate";
-            bool initialLoad = (search == "all") ? true : false;
+            bool initialLoad = (search == "all");
             // URL shape:
             // {SyncUrl}/hdapi/delivery/get/{CompanyId}/{RouteNumber}/{all|syncDate}/{IsCarrierRoute}/{DeviceId}.
             string dataResult = await _dataService.getDataFromService(App.SyncUrl + "/hdapi/delivery/get/" + App.CompanyId + "/"  + App.RouteNumber + "/" + search + "/" + App.IsCarrierRoute + "/" + App.DeviceId);

@@ -70,18 +70,12 @@ namespace ZalvoLio.Repository
             var myLocations = new List<Location>();
             var success = false;
 
-            var xIsLocationAvailable = App.IsLocationAvailable();
+            var locationAvailable = App.IsLocationAvailable();
 
             if (App.IsLocationAvailable())
             {
                 try
                 {
-                    decimal paddress_latitude = 0;
-                    var paddress_company = "";
-                    var paddress_address = "";
-                    var paddress_state = "";
-
-
                     var locator = Plugin.Geolocator.CrossGeolocator.Current;
                     locator.DesiredAccuracy = 50;
 
@@ -90,42 +84,32 @@ namespace ZalvoLio.Repository
                         null,
                         true);
 
-
-                    var ppoint_PositionLat = position.Latitude.ToString();
-                    var ppoint_PositionLong = position.Longitude.ToString();
-                    var ppoint_Accuracy = position.Accuracy.ToString();
-
-                    decimal maxdistanceallowed = 0;
-
-                    maxdistanceallowed = Convert.ToDecimal(position.Latitude);
-                    decimal maxlgdistanceallowed = Convert.ToDecimal(position.Longitude);
-
-                    App.Latitude = maxdistanceallowed;
-                    App.Longitude = maxlgdistanceallowed;
+                    App.Latitude = Convert.ToDecimal(position.Latitude);
+                    App.Longitude = Convert.ToDecimal(position.Longitude);
 
 
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    xIsLocationAvailable = false;
+                    locationAvailable = false;
                 }
             }
-            if (xIsLocationAvailable)
+            if (locationAvailable)
             {
                 myLocations = await App.Database.GetDeliveryLocationsByRouteIDAsync(App.RouteNumber, false);
-                var ppoint_State = "TX";
+                var state = "TX";
 
                 if (myLocations.Count > 0)
                 {
-                    ppoint_State = myLocations[0].State;
+                    state = myLocations[0].State;
                 }
 
                 Location _location = new Location();
                 _location.LocationName = "My Location";
                 _location.Latitude = App.Latitude.ToString(); // current location
                 _location.Longitude = App.Longitude.ToString(); // current location
-                _location.State = ppoint_State;
+                _location.State = state;
                 _location.LocationID = "xxx!!!xxx";
 
 

@@ -101,11 +101,11 @@ namespace ZalvoLio.ViewModels
             Device.BeginInvokeOnMainThread(() =>
             {
                 DeviceDisplay.KeepScreenOn = true;
-                Utility.RequestLocationPersmission();
+                Utility.RequestLocationPermission();
             });
         }
 
-        private async Task RequestLocationPersmission()
+        private async Task RequestLocationPermission()
         {
             try
             {

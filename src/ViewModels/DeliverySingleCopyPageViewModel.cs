@@ -48,17 +48,16 @@ namespace ZalvoLio.ViewModels
             OnMapCommand = new DelegateCommand<string>(MapAsync);
         }
 
-        private async void VerifyAsync(object page)
+        private async void VerifyAsync(object item)
         {
             IsBusy = true;
 
-            var test = (DeliveryLocation)page;
-            foreach (SingleCopyDelivery scd in test.SingleCopyDeliveries)
+            var location = (DeliveryLocation)item;
+            foreach (SingleCopyDelivery scd in location.SingleCopyDeliveries)
             {
                 await Task.Run(async () => 
                 {
-                    var thisDelDate = scd.ThisWeekDeliveryIn; 
-                    await App.Database.ProcessUpdateSingleCopyDeliveryRecords(thisDelDate, true ,true);
+                    await App.Database.ProcessUpdateSingleCopyDeliveryRecords(scd.ThisWeekDeliveryIn, true ,true);
                 });
             }
 
@@ -68,12 +67,12 @@ namespace ZalvoLio.ViewModels
             await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Verified", "Your deliveries have been verified.", "Cancel");
         }
 
-        private async void MapAsync(string page)
+        private async void MapAsync(string geoLocation)
         {
-            await _navigationService.NavigateAsync("MapPage?id=" + page);
+            await _navigationService.NavigateAsync("MapPage?id=" + geoLocation);
         }
 
-        private async void DirectionsAsync(string page)
+        private async void DirectionsAsync(string directions)
         {
             await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("", "Directions Single Copy Multi Pub", "Cancel");
         }
@@ -91,7 +90,7 @@ namespace ZalvoLio.ViewModels
 
                 System.Threading.Thread.Sleep(500);
 
-                await Utility.RequestLocationPersmission();
+                await Utility.RequestLocationPermission();
             }
             IsBusy = false;
         }
@@ -103,21 +102,20 @@ namespace ZalvoLio.ViewModels
             List<Location> myDeliveryLocations = new List<Location>();
             List<DeliveryProductLocation> myProductBreakdowns = new List<DeliveryProductLocation>();
             List<Product> myProducts = new List<Product>();
-            var myIsSpecialIntructionsSetting = false;
+            var specialInstructionsOnly = false;
 
 
             try
             {
-                myIsSpecialIntructionsSetting = System.Convert.ToBoolean(App.SpecialInstructionsOnly);
+                specialInstructionsOnly = System.Convert.ToBoolean(App.SpecialInstructionsOnly);
             }
             catch 
             {
-                ;
             }
 
             try
             {
-                myDeliveryLocations = App.Database.GetDeliveryLocationsByLocationIDAsync(locationId, myIsSpecialIntructionsSetting).Result;
+                myDeliveryLocations = App.Database.GetDeliveryLocationsByLocationIDAsync(locationId, specialInstructionsOnly).Result;
                 myProductBreakdowns = App.Database.GetProductsByLocationsAsync(locationId).Result;
                 myProducts = App.Database.GetProductsAsync().Result;
 
@@ -170,15 +168,15 @@ namespace ZalvoLio.ViewModels
 
                 var tmpDeliveryLocations = new ObservableCollection<DeliveryLocation>();
 
-                double d1 = 0;
-                double d2 = 0;
+                double latitude = 0;
+                double longitude = 0;
 
                 App.GetLatitudeLongitude();
 
                 try
                 {
-                    d1 = System.Convert.ToDouble(App.Latitude);
-                    d2 = System.Convert.ToDouble(App.Longitude);
+                    latitude = System.Convert.ToDouble(App.Latitude);
+                    longitude = System.Convert.ToDouble(App.Longitude);
                 }
                 catch
                 {
@@ -200,7 +198,7 @@ namespace ZalvoLio.ViewModels
                         List<SingleCopyDelivery> mySingleCopyDeliveries = GetSingleCopyDeliveries(location.LocationID, myLocationPublicationsDictionary[location.LocationID], App.EditionID, App.EditionInDate, productDictionary);
                         
                         tmpDeliveryLocations.Add(CreateDeliveryLocation(location, locationPublications, myLocationPublicationsDictionary[location.LocationID], locationPublicationsAbv,
-                            App.UseSequence ? location.Directions : "", d1, d2, mySingleCopyDeliveries));
+                            App.UseSequence ? location.Directions : "", latitude, longitude, mySingleCopyDeliveries));
                     }
 
                     if (!App.UseSequence)
@@ -228,10 +226,10 @@ namespace ZalvoLio.ViewModels
         }
 
         /// <summary>
-        /// A stop's row for the list, with its products and its distance from (d1, d2).
+        /// A stop's row for the list, with its products and its distance from (latitude, longitude).
         /// </summary>
         internal static DeliveryLocation CreateDeliveryLocation(Location location, string publications, List<string> publicationIds, string publicationsAbv,
-            string directions, double d1, double d2, List<SingleCopyDelivery> singleCopyDeliveries)
+            string directions, double latitude, double longitude, List<SingleCopyDelivery> singleCopyDeliveries)
         {
             return new DeliveryLocation()
             {
@@ -264,7 +262,7 @@ namespace ZalvoLio.ViewModels
                 UpdateDate = location.UpdateDate,
                 VIP = location.VIP,
                 Zip = location.Zip,
-                DistanceFrom = Utility.CalculateDistance(d1, d2, Convert.ToDouble(location.Latitude), (Convert.ToDouble(location.Longitude))),
+                DistanceFrom = Utility.CalculateDistance(latitude, longitude, Convert.ToDouble(location.Latitude), (Convert.ToDouble(location.Longitude))),
                 AlreadyAlerted = false,
                 IsSingleCopy = location.IsSingleCopy,
                 IsTmc = location.IsTmc,
@@ -280,16 +278,16 @@ namespace ZalvoLio.ViewModels
             
             if (deliveries != null && deliveries.Count > 0)
             {
-                foreach (string kvp in myPublicationIDs)
+                foreach (string publicationId in myPublicationIDs)
                 {
-                    Delivery myDeliver = deliveries.Where(x => x.ProductID == kvp).FirstOrDefault();
-                    Delivery myPickup = deliveries.Where(x => x.ProductID == kvp).FirstOrDefault();
+                    Delivery myDeliver = deliveries.Where(x => x.ProductID == publicationId).FirstOrDefault();
+                    Delivery myPickup = deliveries.Where(x => x.ProductID == publicationId).FirstOrDefault();
 
                     SingleCopyDelivery myDelivery = new SingleCopyDelivery();
                     myDelivery.ThisWeekDeliveryIn = myDeliver;
                     myDelivery.ThisWeekDeliveryOut = myPickup;
                     myDelivery.Draw = 500;
-                    myDelivery.ProductName = myDistinctProductDictionary[kvp];
+                    myDelivery.ProductName = myDistinctProductDictionary[publicationId];
                     mySingleCopyDeliveries.Add(myDelivery);
                 }
             }

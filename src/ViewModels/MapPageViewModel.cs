@@ -67,12 +67,12 @@ namespace ZalvoLio.ViewModels
                 // (1.5, 2.5) labelled "Stop" with address "A,B C" and Id "7". No field may contain
                 // a comma itself. With fewer than seven fields an exception is thrown, it is
                 // caught below, and no pin is added.
-                string[] myVariables = parameters["id"].ToString().Split(new char[] { ',' });
+                string[] fields = parameters["id"].ToString().Split(new char[] { ',' });
 
-                if (myVariables[0] != null && myVariables[1] != null)
+                if (fields[0] != null && fields[1] != null)
                 {
-                    PinCollection.Add(new Pin { Position = new Position(Convert.ToDouble(myVariables[0]), Convert.ToDouble(myVariables[1])), Type = PinType.Place, Label = myVariables[2] , Address = myVariables[3] + ","+ myVariables[4] + " " + myVariables[5], Id = myVariables[6] });
-                    ZoomPosition = new Position(Convert.ToDouble(myVariables[0]), Convert.ToDouble(myVariables[1]));
+                    PinCollection.Add(new Pin { Position = new Position(Convert.ToDouble(fields[0]), Convert.ToDouble(fields[1])), Type = PinType.Place, Label = fields[2] , Address = fields[3] + ","+ fields[4] + " " + fields[5], Id = fields[6] });
+                    ZoomPosition = new Position(Convert.ToDouble(fields[0]), Convert.ToDouble(fields[1]));
 
                     if (App.IsLocationAvailable())
                     {
@@ -82,11 +82,9 @@ namespace ZalvoLio.ViewModels
                             var locator = CrossGeolocator.Current;
                             locator.DesiredAccuracy = 50;
                             var position = await locator.GetPositionAsync(TimeSpan.FromSeconds(3));
-                            decimal latitude = Convert.ToDecimal(position.Latitude);
-                            decimal longitude = Convert.ToDecimal(position.Longitude);
                             // App.Latitude and App.Longitude keep the last fix as decimals.
-                            App.Latitude = latitude;
-                            App.Longitude = longitude;
+                            App.Latitude = Convert.ToDecimal(position.Latitude);
+                            App.Longitude = Convert.ToDecimal(position.Longitude);
                             MyPosition = new Position(position.Latitude, position.Longitude);
                         });
                     }

@@ -15,10 +15,6 @@ namespace ZalvoLio.ViewModels
 
         public MapPolyLinePageViewModel()
         {
-            Map _map = Map;
-
-
-
             // The line joins the points in the order they are added, so reordering them changes
             // the path.
             Polyline polyline = new Polyline()
@@ -39,10 +35,10 @@ namespace ZalvoLio.ViewModels
             polyline.Geopath.Add(new Position(47.6414654, -122.1432702));
 
             // Centres on a point inside the drawn shapes with a 1 mile radius.
-            _map.MoveToRegion(MapSpan.FromCenterAndRadius(
+            Map.MoveToRegion(MapSpan.FromCenterAndRadius(
                 new Position(47.640663, -122.1376177), Distance.FromMiles(1.0)));
 
-            _map.MapElements.Add(polyline);
+            Map.MapElements.Add(polyline);
 
             // The fill is ARGB: alpha 0x88 (136/255, about 53% opacity) over the stroke's own
             // colour.
@@ -64,7 +60,7 @@ namespace ZalvoLio.ViewModels
             polygon.Geopath.Add(new Position(47.6384943, -122.1361248));
             polygon.Geopath.Add(new Position(47.6372943, -122.1376912));
 
-            _map.MapElements.Add(polygon);
+            Map.MapElements.Add(polygon);
         }
     }
 }

@@ -87,7 +87,7 @@ namespace ZalvoLio.Views
         private static void BuildSampleInfo()
         {
             // Look at sample creation information
-            var samples = ZalvoLio.ArcGIS.Managers.SampleManager.Current.FullTree.Items.FirstOrDefault(x => ((SearchableTreeNode)x).Name == _categoryName) as SearchableTreeNode;
+            var samples = SampleManager.Current.FullTree.Items.FirstOrDefault(x => ((SearchableTreeNode)x).Name == _categoryName) as SearchableTreeNode;
             // Stays null when no node with the category name exists.
             _listSampleItems = samples?.Items.OfType<SampleInfo>().ToList();
         }

@@ -22,7 +22,7 @@ namespace ZalvoLio.Views
             if (e.Value)
             {
                 // Awaited first, so navigation happens only after optimizing finishes.
-                await ((ILocationRepository)new LocationRepository(new DataService())).OptimizeRoutes();
+                await new LocationRepository(new DataService()).OptimizeRoutes();
                 try
                 {
                     var vm = (ViewModels.OptimizePageViewModel)BindingContext;
