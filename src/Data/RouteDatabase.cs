@@ -220,7 +220,7 @@ namespace ZalvoLio.Data
             string strRouteIds = string.Empty;
             List<object> args = new List<object>();
             string[] MergeRoutIdsArray = mergeRouteIds.Split(',');
-            foreach (string M in MergeRoutIdsArray)
+            foreach (string routeId in MergeRoutIdsArray)
             {
                 // No separating comma is written before the first placeholder.
                 if (args.Count == 0)
@@ -231,7 +231,7 @@ namespace ZalvoLio.Data
                 {
                     strRouteIds = strRouteIds + "," + "?";
                 }
-                args.Add(M);
+                args.Add(routeId);
             }
             int daysPosition = App.EditionID + 1;
             // This query uses ProductLocation.DeliveryDays, where a non-'_' character means due.
@@ -296,7 +296,7 @@ namespace ZalvoLio.Data
             string strRouteIds = string.Empty;
             List<object> args = new List<object>();
             string[] MergeRoutIdsArray = mergeRouteIds.Split(',');
-            foreach (string M in MergeRoutIdsArray)
+            foreach (string routeId in MergeRoutIdsArray)
             {
                 if (args.Count == 0)
                 {
@@ -306,7 +306,7 @@ namespace ZalvoLio.Data
                 {
                     strRouteIds = strRouteIds + "," + "?";
                 }
-                args.Add(M);
+                args.Add(routeId);
             }
 
             string deliveredText = delivered == true ? "1" : "0";

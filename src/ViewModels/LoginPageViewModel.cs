@@ -174,17 +174,17 @@ namespace ZalvoLio.ViewModels
 
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                Account a = await _accountRepository.GetItemAsync(endpoint);
+                Account account = await _accountRepository.GetItemAsync(endpoint);
 
-                if (a != null && a.Active != null)
+                if (account != null && account.Active != null)
                 {
-                    companyId = a.CorporateID;
-                    active = a.Active;
-                    routeId = a.RouteID;
-                    manager = a.RouteManager;
-                    if (!String.IsNullOrEmpty(a.RouteManager))
+                    companyId = account.CorporateID;
+                    active = account.Active;
+                    routeId = account.RouteID;
+                    manager = account.RouteManager;
+                    if (!String.IsNullOrEmpty(account.RouteManager))
                     {
-                        if (a.RouteManager == "1")
+                        if (account.RouteManager == "1")
                         {
                             App.IsCarrierRoute = "true";
                         }
@@ -202,27 +202,27 @@ namespace ZalvoLio.ViewModels
                     {
                         if (App.IsCarrierRoute.ToLower() == "true")
                         {
-                            routeName = "Carrier: " + a.CarrierID.ToString();
-                            routeNumber = a.CarrierID.ToString();
+                            routeName = "Carrier: " + account.CarrierID.ToString();
+                            routeNumber = account.CarrierID.ToString();
                         }
                         else
                         {
-                            routeName = a.Route.RouteName;
-                            routeNumber = a.Route.RouteID;
+                            routeName = account.Route.RouteName;
+                            routeNumber = account.Route.RouteID;
                         }
                     }
                     else
                     {
-                        routeName = a.Route.RouteName;
-                        routeNumber = a.Route.RouteID;
+                        routeName = account.Route.RouteName;
+                        routeNumber = account.Route.RouteID;
                     }
 
                     if (UserId.ToLower() == "homedelivery")
                     {
                         if (Password.ToLower() == "test")
                         {
-                            UserId = a.Username;
-                            Password = a.Password;
+                            UserId = account.Username;
+                            Password = account.Password;
                         }
                     }
 

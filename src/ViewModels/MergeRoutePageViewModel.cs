@@ -67,17 +67,17 @@ namespace ZalvoLio.ViewModels
         {
             int intRouteCount = 0;
             string routesNumber = string.Empty;
-            foreach (Route routes in SelectableRoute)
+            foreach (Route route in SelectableRoute)
             {
-                if(routes.IsSelected)
+                if(route.IsSelected)
                 {
                     if (intRouteCount==0)
                     {
-                        routesNumber=  routes.RouteID;
+                        routesNumber=  route.RouteID;
                     }
                     else
                     {
-                        routesNumber = routesNumber + "," + routes.RouteID;
+                        routesNumber = routesNumber + "," + route.RouteID;
                     }
 
                     intRouteCount++;
@@ -211,9 +211,9 @@ namespace ZalvoLio.ViewModels
         private void Init()
         {
             SelectableRoute = new ObservableCollection<Route>();
-            foreach (Route routeLists in App.Database.GetRoutesAsync().Result)
+            foreach (Route route in App.Database.GetRoutesAsync().Result)
             {
-                SelectableRoute.Add(routeLists);
+                SelectableRoute.Add(route);
 
             }
 
